@@ -1,0 +1,94 @@
+using Amazon.Runtime;
+using System.Activities;
+using System.ComponentModel;
+
+using System.Net.Http;
+
+namespace Galvoza.AWS
+{
+    [Category(Strings.CATEGORY)]
+    [DisplayName(Strings.ACTIVITY_NAME)]
+    public class AWSGetActivity : CodeActivity
+    {
+        [Category(Strings.CATEGORY_INPUT)]
+        [Description(Strings.EMPTY)]
+        public InArgument<string> Url
+        { get; set; }
+
+        [Category(Strings.CATEGORY_INPUT)]
+        [Description(Strings.EMPTY)]
+        public InArgument<string> Key
+        { get; set; }
+
+        [Category(Strings.CATEGORY_INPUT)]
+        [Description(Strings.EMPTY)]
+        public InArgument<string> SecretKey
+        { get; set; }
+
+
+        [Category(Strings.CATEGORY_INPUT)]
+        [Description(Strings.EMPTY)]
+        public InArgument<string> Region
+        { get; set; }
+
+
+        [Category(Strings.CATEGORY_INPUT)]
+        [Description(Strings.EMPTY)]
+        public InArgument<string> Service
+        { get; set; }
+
+
+        [Category(Strings.CATEGORY_OUTPUT)]
+        [Description(Strings.EMPTY)]
+        public OutArgument<HttpResponseMessage> Response
+        { get; set; }
+
+        [Category(Strings.CATEGORY_OUTPUT)]
+        [Description(Strings.EMPTY)]
+        public OutArgument<string> Content
+        { get; set; }
+        
+        /// <summary>
+        /// Sends one signed GET and returns both the response and its body text.
+        /// </summary>
+        protected override void Execute(CodeActivityContext context)
+        {
+            string url = (Url != null) ? Url.Get(context) : string.Empty;
+
+            string key = (Key != null) ? Key.Get(context) : string.Empty;
+
+            string secretKey = (SecretKey != null) ? SecretKey.Get(context) : string.Empty;
+
+            // An unbound argument falls back to eu-west-1 and execute-api.
+            string region = (Region != null) ? Region.Get(context) : "eu-west-1";
+
+            string service = (Service != null) ? Service.Get(context) : "execute-api";
+
+
+            // A bound argument that evaluates to null or empty also gets the defaults.
+            if (string.IsNullOrEmpty(region)) { region = "eu-west-1"; }
+
+            if (string.IsNullOrEmpty(service)) { service = "execute-api"; }
+
+            // A null session token means only the key pair is used to sign.
+            var credentials = new ImmutableCredentials(key, secretKey, null);
+
+            var client = new HttpClient();
+
+            // This GetAsync overload is the AwsSignatureVersion4 extension. It signs the request
+            // for the given region and service before sending it.
+            var response = AsyncHelper.RunSync(async () => await client.GetAsync(url, region, service, credentials));
+
+            // The body is read only after the response arrives. Response is still returned
+            // afterwards, with its content already consumed.
+            var responseContent = AsyncHelper.RunSync(async () => await response.Content.ReadAsStringAsync());
+
+            // Both outputs must be bound, because Set on a null OutArgument throws.
+            Content.Set(context, responseContent);
+
+            Response.Set(context, response);
+
+        }
+       
+    }
+}
