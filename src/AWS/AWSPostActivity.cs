@@ -70,12 +70,15 @@ namespace Galvoza.AWS
 
             string secretKey = (SecretKey != null) ? SecretKey.Get(context) : string.Empty;
 
-            // Defaults apply only when the argument is unbound. A bound null or empty region or
-            // service is passed on as it is.
+            // An unbound argument falls back to eu-west-1 and execute-api.
             string region = (Region != null) ? Region.Get(context) : "eu-west-1";
 
             string service = (Service != null) ? Service.Get(context) : "execute-api";
 
+            // A bound argument that evaluates to null or empty also gets the defaults.
+            if (string.IsNullOrEmpty(region)) { region = "eu-west-1"; }
+
+            if (string.IsNullOrEmpty(service)) { service = "execute-api"; }
 
             var credentials = new ImmutableCredentials(key, secretKey, null);
 

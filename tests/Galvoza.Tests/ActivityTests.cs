@@ -55,5 +55,16 @@ namespace Galvoza.Tests
             Assert.Equal(HttpStatusCode.Forbidden, status);
             Assert.Contains("signature does not match", (string)content);
         }
+
+        [Fact]
+        public void EmptyRegionFallsBackToTheDefaultInBothActivities()
+        {
+            var get = new AWSGetActivity { Url = Url, Key = "AKIDEXAMPLE", SecretKey = "mysecret", Region = "",
+                Response = new OutArgument<HttpResponseMessage>(), Content = new OutArgument<string>() };
+            var post = new AWSPostActivity { Url = Url, Key = "AKIDEXAMPLE", SecretKey = "mysecret", Region = "",
+                Response = new OutArgument<HttpResponseMessage>(), Content = new OutArgument<string>() };
+            Assert.Equal(HttpStatusCode.OK, Run(get).Item1);
+            Assert.Equal(HttpStatusCode.OK, Run(post).Item1);
+        }
     }
 }
