@@ -16,9 +16,7 @@ namespace AwsEndpoint
     {
         public static async Task Main(string[] args)
         {
-            Task serving = Serve(args[0], args[1], args[2], args.Length > 3 ? args[3] : "eu-west-1", args.Length > 4 ? args[4] : "execute-api");
-            Console.WriteLine("listening on " + args[0]);
-            await serving;
+            await Serve(args[0], args[1], args[2], args.Length > 3 ? args[3] : "eu-west-1", args.Length > 4 ? args[4] : "execute-api");
         }
 
         /// <summary>
@@ -29,6 +27,7 @@ namespace AwsEndpoint
             var listener = new HttpListener();
             listener.Prefixes.Add(prefix);
             listener.Start();
+            Console.WriteLine("listening on " + prefix);
             while (true)
             {
                 var context = await listener.GetContextAsync();
