@@ -73,7 +73,7 @@ namespace Galvoza.AWS
             // A null session token means only the key pair is used to sign.
             var credentials = new ImmutableCredentials(key, secretKey, null);
 
-            var client = new HttpClient();
+            using var client = new HttpClient();
 
             // This GetAsync overload is the AwsSignatureVersion4 extension. It signs the request
             // for the given region and service before sending it.

@@ -63,8 +63,8 @@ namespace Galvoza.AWS
         {
             string url = (Url != null) ? Url.Get(context) : string.Empty;
 
-            // An unbound InContent sends an empty body.
-            string content = (InContent != null) ? InContent.Get(context) : string.Empty;
+            // An unbound InContent, or one that evaluates to null, sends an empty body.
+            string content = (InContent != null) ? InContent.Get(context) ?? string.Empty : string.Empty;
 
             string key = (Key != null) ? Key.Get(context) : string.Empty;
 
@@ -82,10 +82,10 @@ namespace Galvoza.AWS
 
             var credentials = new ImmutableCredentials(key, secretKey, null);
 
-            var client = new HttpClient();
+            using var client = new HttpClient();
 
             // StringContent sends the text as UTF-8 with a text/plain content type.
-            HttpContent inHttpContent = new StringContent(content);
+            using HttpContent inHttpContent = new StringContent(content);
 
             // The AwsSignatureVersion4 PostAsync extension signs the request, including its body,
             // for the given region and service.
